@@ -69,7 +69,7 @@ namespace UnityEngine {
         public static void AddLevel(string name, Action layout) => levels[name] = layout;
 
         public static void LoadLevel(string name) {
-            if (name == null || !levels.ContainsKey(name)) {
+            if (!levels.ContainsKey(name)) {
                 throw new ArgumentException($"No level named '{name}'");
             }
             pending = name;

@@ -17,9 +17,7 @@ public class GunpowderTests {
         Console.SetOut(log);
         Console.SetError(errors);
         try {
-            TestScene.Add<T>();
-            Application.LoadLevel("test");
-            Application.Run();
+            TestScene.Run<T>();
         } finally {
             Console.SetOut(stdout);
             Console.SetError(stderr);

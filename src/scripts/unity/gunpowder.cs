@@ -18,14 +18,14 @@ public class Selector {
             Boo.Lang.Runtime.RuntimeServices.UnboxSingle(y),
             Boo.Lang.Runtime.RuntimeServices.UnboxSingle(z)
         );
-        object _ = UnityRuntimeServices.GetProperty(this._gameObject, "transform");
-        ((Transform)_).position = to;
+        object transform = UnityRuntimeServices.GetProperty(this._gameObject, "transform");
+        ((Transform)transform).position = to;
         UnityRuntimeServices.PropagateValueTypeChanges(
             new UnityRuntimeServices.ValueTypeChange[] {
                 new UnityRuntimeServices.MemberValueTypeChange(
                     this._gameObject,
                     "transform",
-                    _
+                    transform
                 )
             }
         );
@@ -332,16 +332,13 @@ public class gunpowder : MonoBehaviour {
                 testsFinished = true;
             }
             object current = testsToRun.Pop();
-            {
-                foreach (object entry in UnityRuntimeServices.GetEnumerator(
-                             ((Boo.Lang.Hash)(current))["befores"]
-                         )) {
-                    object before = entry;
-                    Boo.Lang.Runtime.RuntimeServices.InvokeCallable(
-                        before,
-                        new object[0]
-                    );
-                }
+            foreach (object before in UnityRuntimeServices.GetEnumerator(
+                         ((Boo.Lang.Hash)(current))["befores"]
+                     )) {
+                Boo.Lang.Runtime.RuntimeServices.InvokeCallable(
+                    before,
+                    new object[0]
+                );
             }
             object test = ((Boo.Lang.Hash)(current))["test"];
             Boo.Lang.Runtime.RuntimeServices.InvokeCallable(test, new object[0]);

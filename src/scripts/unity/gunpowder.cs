@@ -177,7 +177,7 @@ public class Matcher {
             Boo.Lang.Runtime.RuntimeServices.UnboxSingle(expectedZ)
         );
         if (Boo.Lang.Runtime.RuntimeServices.ToBool(this._negate)) {
-            if (Vector3.Distance((Vector3)(p), expected) == 0) {
+            if (Vector3.Distance((Vector3)p, expected) == 0) {
                 this.printError(
                     "Expected " + UnityRuntimeServices.GetProperty(this._actual, "name") + " not to have position " + expected + " but got " + p
                 );
@@ -185,7 +185,7 @@ public class Matcher {
             }
             return this;
         }
-        if (Vector3.Distance((Vector3)(p), expected) != 0) {
+        if (Vector3.Distance((Vector3)p, expected) != 0) {
             this.printError(
                 "Expected " + UnityRuntimeServices.GetProperty(this._actual, "name") + " to have position " + expected + " but got " + p
             );
@@ -265,7 +265,6 @@ public class Matcher {
                 "Expected to pass but failed"
             );
         }
-        return;
     }
 
     public virtual void toFail()
@@ -275,7 +274,6 @@ public class Matcher {
                 "Expected to fail but passed"
             );
         }
-        return;
     }
 }
 [System.Serializable]
@@ -318,7 +316,7 @@ public class gunpowder : MonoBehaviour {
 
     public virtual void Start()
     {
-        if (!(testsFinished)) {
+        if (!testsFinished) {
             if (testsToRun.length == 0) {
                 this.run();
                 if (testsToRun.length == 0) {
@@ -333,14 +331,14 @@ public class gunpowder : MonoBehaviour {
             }
             object current = testsToRun.Pop();
             foreach (object before in UnityRuntimeServices.GetEnumerator(
-                         ((Boo.Lang.Hash)(current))["befores"]
+                         ((Boo.Lang.Hash)current)["befores"]
                      )) {
                 Boo.Lang.Runtime.RuntimeServices.InvokeCallable(
                     before,
                     new object[0]
                 );
             }
-            object test = ((Boo.Lang.Hash)(current))["test"];
+            object test = ((Boo.Lang.Hash)current)["test"];
             Boo.Lang.Runtime.RuntimeServices.InvokeCallable(test, new object[0]);
             UnityRuntimeServices.Invoke(
                 typeof(Application),
@@ -401,7 +399,7 @@ public class gunpowder : MonoBehaviour {
     internal int addTest(object name, object func)
     {
         return testsToRun.Push(new Boo.Lang.Hash {
-            {"befores", new UnityScript.Lang.Array((System.Collections.IEnumerable)beforesToRun)},
+            {"befores", new UnityScript.Lang.Array(beforesToRun)},
             {"test", func}
         });
     }
